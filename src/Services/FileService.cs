@@ -8,7 +8,7 @@ namespace ComplianceGuardian4CommonPatch.Services
     {
         private readonly string installationPath;
         private string fileToDelete = "ControlUpload.ashx";
-        private string versionFilePath = "ComplianceGuardian4CommonPatch";
+        private string versionFileName = "ComplianceGuardian4CommonPatch";
         
         public FileService(string installationPath)
         {
@@ -41,7 +41,7 @@ namespace ComplianceGuardian4CommonPatch.Services
         {
             try
             {
-                string fullVersionFilePath = Path.Combine(installationPath, "Work", "patchFolder", versionFilePath);
+                string fullVersionFilePath = Path.Combine(installationPath, "Work", "patchFolder", versionFileName);
                 // An existing marker is left as it is and not rewritten.
                 if (!File.Exists(fullVersionFilePath))
                 {
